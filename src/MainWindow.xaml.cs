@@ -67,7 +67,7 @@ namespace SettingsNotifyMe
         public const string NormalTrainingDefaultName = "training_2_default";
         public const string CalloutImageDefaultName = "callout_image_default";
         public const string MicrosoftHelena = "Microsoft Helena Desktop es-ES";
-        public const string UserNmae = "user";
+        public const string UserName = "user";
 
         public const string ExtWav = ".wav";
         public const string ExtJpg = ".jpg";
@@ -77,7 +77,7 @@ namespace SettingsNotifyMe
         public const string SpeechText = "Check one two";
 
         public const int SaveExceptLogFileNum = 6;
-        public const int GCC = 20;
+        public const int ControlNumMax = 20;
         public const int CheckBoxNum = 12;
         public const int ComboBoxNum = 11;
         public const int SliderNum = 3;
@@ -133,7 +133,7 @@ namespace SettingsNotifyMe
         {
             try
             {
-                for (int loop = 0; loop < GCC; loop++)
+                for (int loop = 0; loop < ControlNumMax; loop++)
                 {
                     Button button = (Button)this.FindName(ButtonName + (loop + 1).ToString("D2"));
                     if (button != null)
@@ -418,17 +418,17 @@ namespace SettingsNotifyMe
                             int comboBoxSelectedIndex = 0;
                             string text = ComboBoxProperty.GetComboBoxItem(ComboBox[9], ref comboBoxSelectedIndex);
                             object[] arg = new object[3] { Caption, voice, text };
-                            Thread drawDisp = new Thread(this.PlaySpeechSoundThread);
-                            drawDisp.IsBackground = true;
-                            drawDisp.Start(arg);
+                            Thread speechThread = new Thread(this.PlaySpeechSoundThread);
+                            speechThread.IsBackground = true;
+                            speechThread.Start(arg);
                             break;
                         case 3:
                             comboBoxSelectedIndex = 0;
                             string effect = ComboBoxProperty.GetComboBoxItem(ComboBox[ComboBox[10].SelectedIndex], ref comboBoxSelectedIndex);
                             object[] arg2 = new object[2] { Caption, effect };
-                            Thread drawDisp2 = new Thread(this.PlayEffectSoundThread);
-                            drawDisp2.IsBackground = true;
-                            drawDisp2.Start(arg2);
+                            Thread effectThread = new Thread(this.PlayEffectSoundThread);
+                            effectThread.IsBackground = true;
+                            effectThread.Start(arg2);
                             break;
                         default:
                             break;
@@ -448,8 +448,8 @@ namespace SettingsNotifyMe
             try
             {
                 var arg = (object[])args;
-                Delegate_PlayEffectSound drawDisp = new Delegate_PlayEffectSound(PlayEffectSound);
-                this.Dispatcher.Invoke(drawDisp, arg[1].ToString());
+                Delegate_PlayEffectSound playEffectSound = new Delegate_PlayEffectSound(PlayEffectSound);
+                this.Dispatcher.Invoke(playEffectSound, arg[1].ToString());
             }
             catch (Exception ex)
             {
@@ -527,8 +527,8 @@ namespace SettingsNotifyMe
             try
             {
                 var arg = (object[])args;
-                Delegate_PlaySpeechSound drawDisp = new Delegate_PlaySpeechSound(PlaySpeechSound);
-                this.Dispatcher.Invoke(drawDisp, arg[1].ToString(), arg[2].ToString());
+                Delegate_PlaySpeechSound playSpeechSound = new Delegate_PlaySpeechSound(PlaySpeechSound);
+                this.Dispatcher.Invoke(playSpeechSound, arg[1].ToString(), arg[2].ToString());
             }
             catch (Exception ex)
             {
@@ -706,7 +706,7 @@ namespace SettingsNotifyMe
 
                         int comboBoxSelectedIndex = 0;
                         string selectedItem = ComboBoxProperty.GetComboBoxItem(ComboBox[idx - 1], ref comboBoxSelectedIndex);
-                        if (selectedItem.IndexOf(UserNmae) >= 0)
+                        if (selectedItem.IndexOf(UserName) >= 0)
                         {
                             string[] delFileArr = Directory.GetFiles(AppFolderPath + AppPathMedia, selectedItem + ".*", SearchOption.AllDirectories);
 
@@ -752,10 +752,10 @@ namespace SettingsNotifyMe
                 if (main == null)
                     return;
                 int comboBoxSelectedIndex = 0;
-                string calloutImage = ComboBoxProperty.GetComboBoxItem(ComboBox[9], ref comboBoxSelectedIndex);
+                string speechText = ComboBoxProperty.GetComboBoxItem(ComboBox[9], ref comboBoxSelectedIndex);
                 if (comboBoxSelectedIndex >= 1 && comboBoxSelectedIndex < ComboBox[9].Items.Count)
                 {
-                    string name = Microsoft.VisualBasic.Interaction.InputBox(Properties.Resources.UiWindow_0025, WindowName, calloutImage, -1, -1);
+                    string name = Microsoft.VisualBasic.Interaction.InputBox(Properties.Resources.UiWindow_0025, WindowName, speechText, -1, -1);
                     if(!String.IsNullOrEmpty(name))
                     {
                         SettingsNotifyMeSettingsFile.Value[6 + (comboBoxSelectedIndex - 1)] = name;

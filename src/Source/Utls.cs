@@ -186,19 +186,19 @@ namespace Apl.Utls
                 //! Set Alarm Voice Kind
                 SpeechSynthesizer spe = new SpeechSynthesizer();
                 ReadOnlyCollection<InstalledVoice> installedVoices = spe.GetInstalledVoices();
-                System.Collections.Generic.List<string> vice = new System.Collections.Generic.List<string>();
+                System.Collections.Generic.List<string> voiceNames = new System.Collections.Generic.List<string>();
 
                 foreach (InstalledVoice installedVoice in installedVoices)
                 {
                     VoiceInfo info = installedVoice.VoiceInfo;
-                    vice.Add(info.Name + " " + info.Culture.Name);
+                    voiceNames.Add(info.Name + " " + info.Culture.Name);
                 }
 
-                ComboBoxItemNameDef[7] = new string[vice.Count];
-                ComboBoxItemSettingValueDef[7] = new int[vice.Count];
-                for (int i = 0; i < vice.Count; i++)
+                ComboBoxItemNameDef[7] = new string[voiceNames.Count];
+                ComboBoxItemSettingValueDef[7] = new int[voiceNames.Count];
+                for (int i = 0; i < voiceNames.Count; i++)
                 {
-                    ComboBoxItemNameDef[7][i] = vice[i];
+                    ComboBoxItemNameDef[7][i] = voiceNames[i];
                     ComboBoxItemSettingValueDef[7][i] = i;
                 }
 
