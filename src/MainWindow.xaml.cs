@@ -674,9 +674,6 @@ namespace SettingsNotifyMe
                     fileName = e.Data.GetData(DataFormats.FileDrop) as string[];
                     if (fileName != null && fileName.Length == 1)
                     {
-                        string fileDirPath = Path.GetDirectoryName(fileName[0]);
-                        string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(fileName[0]);
-                        string fileNameWithExtension = Path.GetFileName(fileName[0]);
                         string fileExtension = Path.GetExtension(fileName[0]);
 
                         switch (idx)

@@ -68,7 +68,7 @@ namespace Apl.Screen
 
                 value = comboItem.VALUE;
 
-                return (combo.SelectedItem.ToString().Substring(0));
+                return (combo.SelectedItem.ToString());
             }
             catch (Exception ex)
             {

@@ -262,9 +262,8 @@ namespace Apl.Utls
                 else if (filelist.Length > 0)
                 {
                     System.IO.MemoryStream ms1 = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(filelist[0]));
-                    WriteableBitmap writeableBm = new WriteableBitmap(System.Windows.Media.Imaging.BitmapFrame.Create(ms1));
+                    bm = new WriteableBitmap(System.Windows.Media.Imaging.BitmapFrame.Create(ms1));
                     ms1.Close();
-                    bm = writeableBm;
                 }
                 else
                 {
@@ -273,9 +272,8 @@ namespace Apl.Utls
                     if (filelist.Length > 0)
                     {
                         System.IO.MemoryStream ms1 = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(filelist[0]));
-                        WriteableBitmap writeableBm = new WriteableBitmap(System.Windows.Media.Imaging.BitmapFrame.Create(ms1));
+                        bm = new WriteableBitmap(System.Windows.Media.Imaging.BitmapFrame.Create(ms1));
                         ms1.Close();
-                        bm = writeableBm;
                     }
                     else
                     {

@@ -6,7 +6,7 @@ namespace Apl.Settings
 {
     public class XmlSettings
     {
-        private string[] _value = new string[30]; 
+        private string[] _value = new string[SettingsNum]; 
         private const int SettingsNum = 30;
 
         // Public Property
